@@ -1,0 +1,53 @@
+using Blazored.LocalStorage;
+using raltebex.Client.Services;
+using raltebex.Shared;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace raltebex.Client.Pages
+{
+    [Microsoft.AspNetCore.Components.Route("/")]
+    public class Index : Microsoft.AspNetCore.Components.ComponentBase
+    {
+        [Microsoft.AspNetCore.Components.Inject]
+        private Commun com { get; set; }
+        [Microsoft.AspNetCore.Components.Inject]
+        ILocalStorageService localstore { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.AddMarkupContent(0, "<h1>Bienvenue</h1>\r\n\r\n RalteBex assemblée de Valcourt\r\n\r\n version : ");
+            builder.AddContent(1, versioninfo.version());
+        }
+ 
+        /// <summary>
+        /// Settings are read from browser local storage, so the store must be handed over before
+        /// the read.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            // on lit le stockage local lpour récupérer les données
+
+            Parametresdata.setlocalstore(localstore);
+            Parametresdata.read();
+            // A default menu entry is created only when no extras were loaded, so stored entries
+            // are never replaced.
+            if (com.extras == null)
+            {
+                com.extras = new extra();
+                com.extras.donnees = new List<entreemenu>();
+
+                {
+                    {
+                        entreemenu e = new entreemenu();
+                        e.menutitre = "JW.org";
+                        e.url = "jw.org";
+                        e.montype = entreemenu.typemenu.url;
+                        com.extras.donnees.Add(e);
+                    }
+                }
+
+            }
+        }
+    }
+
+}

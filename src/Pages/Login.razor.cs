@@ -1,0 +1,49 @@
+using raltebex.Client.onedrive;
+using raltebex.Client.Services;
+using raltebex.Shared;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.JSInterop;
+using System.Net.Http.Headers;
+using System.Web;
+
+namespace raltebex.Client.Pages
+{
+    [Route("/login")]
+    public class Login : ComponentBase
+    {
+        [Inject] HttpClient httpclient { get; set; }
+        [Inject] IJSRuntime jsRuntime { get; set; }
+        [Inject] Commun com { get; set; }
+        [Inject] QueryHelper qh { get; set; }
+        string redirection = "";
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.AddMarkupContent(0, "<h3>Redirection vers le login microsoft</h3>\r\n\r\n");
+            builder.AddContent(1, redirection);
+        }
+
+        protected override async Task OnInitializedAsync()
+        {
+            redirection = HttpUtility.HtmlEncode(httpclient.BaseAddress.ToString());
+            Console.WriteLine("redirection vers " + redirection);
+            qh.baseadresse("https://login.microsoftonline.com/common/oauth2/v2.0/authorize");
+            var client_id = "YOUR_CLIENT_ID";
+            var response_type = "token";
+            var uri=  qh.Add("client_id", client_id)
+                 .Add("response_type", response_type)
+                 .Add("redirect_uri", redirection)
+                 .Add("scope", "https://graph.microsoft.com/files.readwrite.appfolder")
+                 .Add("response_mode", "fragment")
+                 .Add("state", "12345")
+                 .Add("nonce", "678910")
+                 .Add("prompt", "login")
+                 .Add("login_hint", Parametresdata.data.username);
+            var urie= uri.query;
+            com.oauthquery= urie;
+            var url1 = urie;
+            jsRuntime.InvokeAsync<object>("open", url1, "_self");
+        }
+    }
+}
