@@ -1,0 +1,10 @@
+namespace raltebex.Shared
+{
+    public static class versioninfo
+    {
+        public static string version()
+        {
+            return typeof(versioninfo).Assembly.GetName().Version!.ToString();
+        }
+    }
+}
