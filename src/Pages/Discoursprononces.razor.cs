@@ -1,6 +1,6 @@
 using raltebex.Client.Services;
 using raltebex.Shared;
-using raltebex.Shared.dossierstravail;
+using static raltebex.Shared.dossierstravail;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -79,7 +79,7 @@ namespace raltebex.Client.Pages
         private string affichagedate(string? dts)
         {
             if (string.IsNullOrEmpty(dts)) return "";
-            ansidate a = ansidate.todatetime(dts);
+            DateTime a = ansidate.todatetime(dts);
             return a.ToShortDateString();
         }
 

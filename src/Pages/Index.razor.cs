@@ -12,6 +12,8 @@ namespace raltebex.Client.Pages
         private Commun com { get; set; }
         [Microsoft.AspNetCore.Components.Inject]
         ILocalStorageService localstore { get; set; }
+        [Microsoft.AspNetCore.Components.Inject]
+        Microsoft.AspNetCore.Components.NavigationManager navigationmanager { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -29,6 +31,10 @@ namespace raltebex.Client.Pages
 
             Parametresdata.setlocalstore(localstore);
             Parametresdata.read();
+            if (com.extras == null)
+            {
+                com.extras = await localstore.GetItemAsync<extra>("extras");
+            }
             // A default menu entry is created only when no extras were loaded, so stored entries
             // are never replaced.
             if (com.extras == null)
@@ -46,6 +52,13 @@ namespace raltebex.Client.Pages
                     }
                 }
 
+            }
+            com.notifiernavemenu();
+            // retour de la connexion microsoft : le jeton est dans le fragment de l'adresse
+            if (navigationmanager.Uri.Contains("access_token"))
+            {
+                com.jeton = navigationmanager.Uri;
+                navigationmanager.NavigateTo(Jeton.maroute);
             }
         }
     }

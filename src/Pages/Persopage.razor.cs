@@ -13,9 +13,6 @@ using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.Graph;
-using Microsoft.Graph.Drives.Item.Root;
-using Microsoft.Graph.Drives.Item.SpecialWithSpecialFolder;
-using Microsoft.Graph.Models;
 using Microsoft.JSInterop;
 using static System.Net.WebRequestMethods;
 

@@ -1,0 +1,56 @@
+using Bunit;
+using raltebex.Client.Pages;
+using raltebex.Shared;
+using Xunit;
+
+namespace raltebex.Tests.Pages
+{
+    public class programmetests : Contexte
+    {
+        public programmetests()
+        {
+            // à partir de la semaine du 20 mars 2023, les discours ont lieu le samedi
+            com.bd!.changementdejourtable!.Add(new changementdejour { ansidate = "20230325", jour = 6 });
+        }
+
+        [Fact]
+        public void semaines_dates_a_pourvoir_et_changement_de_jour()
+        {
+            var cut = Render<Programme>();
+            cut.Find("#datededebut").Change("2023-03-01");
+
+            string texte = cut.Markup;
+            Assert.Contains("dimanche 5 mars 2023", texte);
+            Assert.Contains("Paul Martin", texte);
+            // la semaine du 6 mars est vide : date à pourvoir le dimanche 12
+            Assert.Contains("<td>20230312</td>", texte);
+            Assert.Contains("à pourvoir", texte);
+            // la semaine du 20 mars porte le changement d'horaire, le dimanche 2 avril est hors du jour habituel
+            Assert.Contains("<p>changement d'horaire</p>", texte);
+            var dimanche2avril = cut.FindAll("span").First(s => s.TextContent.Contains("dimanche 2 avril 2023"));
+            Assert.Equal("text-danger", dimanche2avril.GetAttribute("class"));
+            Assert.Contains("Date non confirmée", texte);
+            // avant le 1er mars rien n'est montré
+            Assert.DoesNotContain("1 janvier 2023", texte);
+        }
+
+        [Fact]
+        public void supprimer_apres_confirmation()
+        {
+            var cut = Render<Programme>();
+            cut.Find("#datededebut").Change("2023-03-01");
+            cut.Find("#modeprogramme").Change(false);
+
+            var ligne = cut.Find("#p2-1");
+            ligne.QuerySelectorAll("button.dropdown-item").First(b => b.TextContent.Contains("Supprimer")).Click();
+            Assert.Contains("Voulez vous supprimer la présentation du dimanche 5 mars 2023", cut.Markup);
+            cut.FindAll("button").First(b => b.TextContent.Contains("Non")).Click();
+            Assert.Equal(4, com.bd!.presentationstable.Count);
+
+            cut.Find("#p2-1").QuerySelectorAll("button.dropdown-item").First(b => b.TextContent.Contains("Supprimer")).Click();
+            cut.FindAll("button").First(b => b.TextContent.Contains("Oui")).Click();
+            Assert.DoesNotContain(com.bd.presentationstable, p => p.id == 1);
+            Assert.DoesNotContain("dimanche 5 mars 2023", cut.Markup);
+        }
+    }
+}
