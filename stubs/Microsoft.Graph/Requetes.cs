@@ -4,16 +4,22 @@ using System.Net.Http.Json;
 
 namespace Microsoft.Graph
 {
-    public class DriveRequestBuilder
+    // le client et l'adresse de la requête en cours de construction
+    public abstract class Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
+        internal readonly GraphServiceClient client;
+        internal readonly string url;
 
-        internal DriveRequestBuilder(GraphServiceClient client, string url)
+        internal Requete(GraphServiceClient client, string url)
         {
             this.client = client;
             this.url = url;
         }
+    }
+
+    public class DriveRequestBuilder : Requete
+    {
+        internal DriveRequestBuilder(GraphServiceClient client, string url) : base(client, url) { }
 
         // Items[id] : /drive/items/{id}
         public Indexeur Items { get { return new Indexeur(client, url + "/items/"); } }
@@ -21,16 +27,9 @@ namespace Microsoft.Graph
         // Special["approot"] : le dossier de l'application
         public Indexeur Special { get { return new Indexeur(client, url + "/special/"); } }
 
-        public class Indexeur
+        public class Indexeur : Requete
         {
-            private readonly GraphServiceClient client;
-            private readonly string url;
-
-            internal Indexeur(GraphServiceClient client, string url)
-            {
-                this.client = client;
-                this.url = url;
-            }
+            internal Indexeur(GraphServiceClient client, string url) : base(client, url) { }
 
             public DriveItemRequestBuilder this[string id]
             {
@@ -39,16 +38,9 @@ namespace Microsoft.Graph
         }
     }
 
-    public class DriveItemRequestBuilder
+    public class DriveItemRequestBuilder : Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
-
-        internal DriveItemRequestBuilder(GraphServiceClient client, string url)
-        {
-            this.client = client;
-            this.url = url;
-        }
+        internal DriveItemRequestBuilder(GraphServiceClient client, string url) : base(client, url) { }
 
         // l'élément désigné par son chemin sous celui-ci : {élément}:/{chemin}:
         public DriveItemRequestBuilder ItemWithPath(string chemin)
@@ -62,30 +54,16 @@ namespace Microsoft.Graph
         public DriveItemChildrenCollectionRequestBuilder Children { get { return new DriveItemChildrenCollectionRequestBuilder(client, url + "/children"); } }
     }
 
-    public class DriveItemContentRequestBuilder
+    public class DriveItemContentRequestBuilder : Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
-
-        internal DriveItemContentRequestBuilder(GraphServiceClient client, string url)
-        {
-            this.client = client;
-            this.url = url;
-        }
+        internal DriveItemContentRequestBuilder(GraphServiceClient client, string url) : base(client, url) { }
 
         public DriveItemContentRequest Request() { return new DriveItemContentRequest(client, url); }
     }
 
-    public class DriveItemContentRequest
+    public class DriveItemContentRequest : Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
-
-        internal DriveItemContentRequest(GraphServiceClient client, string url)
-        {
-            this.client = client;
-            this.url = url;
-        }
+        internal DriveItemContentRequest(GraphServiceClient client, string url) : base(client, url) { }
 
         // le contenu du fichier, lu en entier
         public async Task<Stream> GetAsync()
@@ -107,30 +85,16 @@ namespace Microsoft.Graph
         }
     }
 
-    public class DriveItemChildrenCollectionRequestBuilder
+    public class DriveItemChildrenCollectionRequestBuilder : Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
-
-        internal DriveItemChildrenCollectionRequestBuilder(GraphServiceClient client, string url)
-        {
-            this.client = client;
-            this.url = url;
-        }
+        internal DriveItemChildrenCollectionRequestBuilder(GraphServiceClient client, string url) : base(client, url) { }
 
         public DriveItemChildrenCollectionRequest Request() { return new DriveItemChildrenCollectionRequest(client, url); }
     }
 
-    public class DriveItemChildrenCollectionRequest
+    public class DriveItemChildrenCollectionRequest : Requete
     {
-        private readonly GraphServiceClient client;
-        private readonly string url;
-
-        internal DriveItemChildrenCollectionRequest(GraphServiceClient client, string url)
-        {
-            this.client = client;
-            this.url = url;
-        }
+        internal DriveItemChildrenCollectionRequest(GraphServiceClient client, string url) : base(client, url) { }
 
         // les enfants, page après page
         public async Task<List<DriveItem>> GetAsync()
