@@ -722,16 +722,18 @@ namespace raltebex.Client.Pages
 
                         while (isemaine.Days > 7)
                         {
-                            // Steps back one week at a time and adds a placeholder on day jr of
+                            // Steps back one week at a time and adds a placeholder on the usual day of
                             // each missing week, until the gap is down to 7 days.
                             DateTime dtx = olddt.AddDays(-7);
 
                             // dtx est le dernier lundi manqué
                             // trouvons changement.idjour jours plus tard
                             DateTime d = dtx;
-                            // Starts on the Monday and moves forward to the usual weekday, at most
-                            // 6 days later.
-                            while (d.DayOfWeek != jr)
+                            // Starts on the Monday and moves forward to the weekday in force that
+                            // week (the newest change on or before it), at most 6 days later.
+                            var chg = changementsdejour.Find(x => x.presentationassociee.ansitodatetime().lundidelasemaine() <= dtx);
+                            DayOfWeek jx = chg != null ? (DayOfWeek)chg.tag2 : jr;
+                            while (d.DayOfWeek != jx)
                             {
                                 d = d.AddDays(1);
                             }

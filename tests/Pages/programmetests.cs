@@ -25,6 +25,9 @@ namespace raltebex.Tests.Pages
             // la semaine du 6 mars est vide : date à pourvoir le dimanche 12
             Assert.Contains("<td>20230312</td>", texte);
             Assert.Contains("à pourvoir", texte);
+            // la semaine du 20 mars, libre, est à pourvoir le samedi, jour en vigueur cette semaine-là
+            Assert.Contains("<td>20230325</td>", texte);
+            Assert.DoesNotContain("20230326", texte);
             // la semaine du 20 mars porte le changement d'horaire, le dimanche 2 avril est hors du jour habituel
             Assert.Contains("<p>changement d'horaire</p>", texte);
             var dimanche2avril = cut.FindAll("span").First(s => s.TextContent.Contains("dimanche 2 avril 2023"));
