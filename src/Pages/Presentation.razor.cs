@@ -312,6 +312,13 @@ public class Presentation : ComponentBase
         // Every edit clears datereprise.
         p.datereprise = "";
         p.etat = queletat;
+        // Une date à pourvoir n'est pas encore dans la table : elle y entre avec le prochain id.
+        if (!com.bd.presentationstable.Contains(p))
+        {
+            p.id = com.bd.presentationstablenextid;
+            com.bd.presentationstablenextid++;
+            com.bd.presentationstable.Add(p);
+        }
         // Returns to the calling page with the fragment "#p{idorateur}-{iddiscours}", then a
         // ":~:text=" directive holding the URL-encoded French date. For speaker 3 and talk 12 the
         // anchor is "#p3-12". The date text lets the browser highlight the edited booking.

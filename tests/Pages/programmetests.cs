@@ -38,6 +38,30 @@ namespace raltebex.Tests.Pages
         }
 
         [Fact]
+        public void modifier_une_date_a_pourvoir_la_reserve()
+        {
+            var cut = Render<Programme>();
+            cut.Find("#datededebut").Change("2023-03-01");
+            cut.Find("#modeprogramme").Change(false);
+            cut.FindAll("tr").First(tr => tr.TextContent.Contains("dimanche 12 mars 2023"))
+                .QuerySelectorAll("button.dropdown-item").First(b => b.TextContent.Contains("Modifier")).Click();
+            Assert.EndsWith("presentation", nav.Uri);
+
+            var edition = Render<Presentation>();
+            edition.FindAll("select")[1].Change("3");
+            edition.FindAll("button").First(b => b.TextContent.Contains("Changer d'orateur")).Click();
+            edition.FindAll("select")[0].Change("3");
+            edition.FindAll("button").First(b => b.TextContent.Contains("Changer de discours")).Click();
+            edition.FindAll("button").First(b => b.TextContent.Contains("Valider")).Click();
+
+            presentation p = com.bd!.presentationstable.Single(x => x.ansidate == "20230312");
+            Assert.Equal((5, 3, 3), (p.id, p.idorateur, p.iddiscours));
+            Assert.Equal(6, com.bd.presentationstablenextid);
+            var retour = Render<Programme>();
+            Assert.Contains("Luc Bernard", retour.FindAll("tr").First(tr => tr.TextContent.Contains("dimanche 12 mars 2023")).TextContent);
+        }
+
+        [Fact]
         public void supprimer_apres_confirmation()
         {
             var cut = Render<Programme>();
