@@ -172,7 +172,8 @@ namespace raltebex.Client.Pages
             pageappelante = navigationmanager.HistoryEntryState;
             if (com.assembleeselection == null)
             {
-                currentassemblee = new assemblee();
+                // l'id que valider donnera, pour que la case "assemblée locale" désigne celle-ci
+                currentassemblee = new assemblee() { id = com.bd.assembleetablenextid };
                 creation = true;
                 textebouton = "ajouter cette assemblée";
             }
@@ -194,7 +195,7 @@ namespace raltebex.Client.Pages
             orateur cca = com.bd.getorateurfromid(currentassemblee.idcca);
             if (cdr != null)
             {
-                // For a new record the id is still its default, so a coordinator is kept only if a
+                // For a new record the id is the next one, so a coordinator is kept only if a
                 // speaker already carries that congregation id.
                 if (cdr.idassemblée != currentassemblee.id)
                 {

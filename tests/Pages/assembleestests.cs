@@ -51,11 +51,14 @@ namespace raltebex.Tests.Pages
             nav.NavigateTo(AssembleeEdit.maroute, new NavigationOptions { HistoryEntryState = Assemblees.maroute });
             var edition = Render<AssembleeEdit>();
             edition.FindAll("input")[0].Change("Cavaillon");
+            // cochée à la création, elle devient l'assemblée locale
+            edition.FindAll("input[type=checkbox]").Last().Change(true);
             edition.FindAll("button").Last().Click();
             raltebex.Shared.assemblee a = com.bd!.assembleetable.Last();
             Assert.Equal("Cavaillon", a.nom);
             Assert.Equal(4, a.id);
             Assert.Equal(5, com.bd.assembleetablenextid);
+            Assert.Equal(4, com.bd.idassembleelocale);
         }
     }
 }
