@@ -261,6 +261,11 @@ namespace raltebex.Client.Pages
                 {
                     continue;
                 }
+                // "Donnés uniquement" : un discours jamais présenté n'est pas listé
+                if (donnesuniquement && com.bd.getlistepresentations(d).Count == 0)
+                {
+                    continue;
+                }
                 entreetable et = new entreetable(null, d.GetType());
                 List<orateur> listeorateurs;
                 listeorateurs = com.bd.getlisteorateurs(d);

@@ -21,6 +21,13 @@ namespace raltebex.Tests.Pages
             // deux présentations : Paul puis Jean
             Assert.Equal("2", numero12.GetAttribute("rowspan"));
             Assert.Contains("20230402", cut.Markup);
+            Assert.Contains("Un monde nouveau", cut.Markup);
+
+            // le discours 3 n'a jamais été présenté
+            cut.FindAll("input[type=checkbox]").First(i => i.Closest("tr")!.TextContent.Contains("Donnés uniquement")).Input(true);
+            afficher(cut);
+            Assert.DoesNotContain("Un monde nouveau", cut.Markup);
+            Assert.Contains("La paix véritable", cut.Markup);
 
             cut.FindAll("input").First(i => i.GetAttribute("type") == null).Input("famille");
             afficher(cut);
