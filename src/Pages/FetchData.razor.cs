@@ -17,8 +17,7 @@ namespace raltebex.Client.Pages
         {
             builder.AddMarkupContent(0, "<h1>Weather forecast</h1>\r\n\r\n");
             builder.AddMarkupContent(1, "<p>This component demonstrates fetching data from the server.</p>");
-            // Until the array is set the page shows only the loading message; the init method
-            // below never sets it, so the table is not drawn.
+            // Until the array is set the page shows only the loading message.
             if (forecasts == null)
             {
                 builder.AddMarkupContent(2, "<p><em>Loading...</em></p>");
@@ -54,6 +53,7 @@ namespace raltebex.Client.Pages
 
         protected override async Task OnInitializedAsync()
         {
+            forecasts = await Http.GetFromJsonAsync<WeatherForecast[]>("sample-data/weather.json");
         }
     }
 }

@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.Extensions.DependencyInjection;
 using raltebex.Client.Pages;
 using raltebex.Shared;
 using Xunit;
@@ -75,6 +76,25 @@ namespace raltebex.Tests.Pages
             com.hidenavmenu = true;
             com.notifiernavemenu();
             menu.WaitForAssertion(() => Assert.Empty(menu.FindAll("a")));
+        }
+
+        // répond depuis les fichiers de wwwroot copiés à côté des tests
+        class fichiers : HttpMessageHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                string chemin = Path.Combine(AppContext.BaseDirectory, request.RequestUri!.AbsolutePath.TrimStart('/'));
+                return Task.FromResult(new HttpResponseMessage { Content = new StreamContent(File.OpenRead(chemin)) });
+            }
+        }
+
+        [Fact]
+        public void fetchdata_montre_les_previsions_du_fichier()
+        {
+            Services.AddScoped(sp => new HttpClient(new fichiers()) { BaseAddress = new Uri("http://localhost/") });
+            var cut = Render<FetchData>();
+            cut.WaitForAssertion(() => Assert.Equal(5, cut.FindAll("tr").Count));
+            Assert.Contains("Freezing", cut.Markup);
         }
 
         [Fact]
