@@ -1,3 +1,4 @@
+using Blazored.LocalStorage;
 using raltebex.Client.onedrive;
 using raltebex.Client.Services;
 using raltebex.Client.zoom;
@@ -18,7 +19,10 @@ namespace raltebex.Client.Pages
         [Inject] HttpClient httpclient { get; set; }
 
         [Inject] NavigationManager navigationmanager { get; set; }
+        [Inject] ILocalStorageService localstore { get; set; }
         public const string maroute = "jeton";
+        // la clé de l'état envoyé par login
+        public const string cleetat = "etatconnexion";
         reunionzoom zoomtest = new reunionzoom();
         string uri;
         string appelgraph = "";
@@ -113,11 +117,11 @@ namespace raltebex.Client.Pages
                 if (cle.ToString().IndexOf(urlbase) != -1)
                 {
                     var clk = cle.ToString().Substring(urlbase.Length);
-                    paramdictionnary.Add(clk, parametres[cle.ToString()]);
+                    paramdictionnary[clk] = parametres[cle.ToString()];
                 }
                 else
                 {
-                    paramdictionnary.Add(cle.ToString(), parametres[cle.ToString()]);
+                    paramdictionnary[cle.ToString()] = parametres[cle.ToString()];
                 }
 
                 
@@ -140,7 +144,11 @@ namespace raltebex.Client.Pages
         {
 
             getparams();
-           
+            // sans jeton (erreur, abandon) ou sans l'état que login a gardé, on reste ici
+            string etat = await localstore.GetItemAsync<string>(cleetat);
+            if (etat == null || !paramdictionnary.ContainsKey("access_token") || paramdictionnary.GetValueOrDefault("state") != etat) return;
+            await localstore.RemoveItemAsync(cleetat);
+
             HttpRequestMessage graphAccessTokenAcquisitionRequest = null;
 
             graphAccessTokenAcquisitionRequest =

@@ -25,20 +25,32 @@ namespace raltebex.Tests.Onedrive
 
         private HttpClient httpclient { get { return Services.GetRequiredService<HttpClient>(); } }
 
-        // login puis le retour à l'adresse de l'appli avec le jeton
-        private async Task seconnecter()
+        // login, l'état qu'il garde dans le stockage local, et l'adresse de retour avec le jeton
+        private async Task<(string etat, string retour)> connexion()
         {
             var ouvrir = JSInterop.Setup<object>("open", _ => true);
+            var garde = JSInterop.SetupVoid("localStorage.setItem", i => i.Arguments[0]!.ToString() == Jeton.cleetat);
+            garde.SetVoidResult();
             Render<Login>();
             string adresse = ouvrir.Invocations.Single().Arguments[0]!.ToString()!;
             Assert.StartsWith("https://login.microsoftonline.com/common/oauth2/v2.0/authorize?", adresse);
             Assert.Contains("redirect_uri=http%3a%2f%2flocalhost%2f", adresse);
+            string stocke = garde.Invocations.Single().Arguments[1]!.ToString()!;
+            JSInterop.Setup<string>("localStorage.getItem", Jeton.cleetat).SetResult(stocke);
+            string etat = JsonSerializer.Deserialize<string>(stocke)!;
+            Assert.Matches("^[0-9A-F]{32}$", etat);
 
             HttpResponseMessage reponse = await httpclient.GetAsync(adresse);
             Assert.Equal(System.Net.HttpStatusCode.Redirect, reponse.StatusCode);
             string retour = reponse.Headers.Location!.ToString();
-            Assert.Matches("^http://localhost/#access_token=[0-9A-F]+&token_type=Bearer&expires_in=3600&scope=.+&state=12345$", retour);
+            Assert.Matches("^http://localhost/#access_token=[0-9A-F]+&token_type=Bearer&expires_in=3600&scope=.+&state=" + etat + "$", retour);
+            return (etat, retour);
+        }
 
+        // login puis le retour à l'adresse de l'appli avec le jeton
+        private async Task seconnecter()
+        {
+            string retour = (await connexion()).retour;
             nav.NavigateTo(retour);
             Render<raltebex.Client.Pages.Index>();
             Assert.EndsWith(Jeton.maroute, nav.Uri);
@@ -57,6 +69,18 @@ namespace raltebex.Tests.Onedrive
             Assert.Equal(4, com.bd!.assembleetable.Count);
             Assert.Equal("Jean Durand", com.bd.orateurtable[0].prenomnom);
             Assert.Equal("demande pour mars", com.bd.gettransactionsfromid(3).Single().info);
+        }
+
+        [Fact]
+        public async Task retour_avec_un_autre_etat_reste_sur_jeton()
+        {
+            (string etat, string retour) = await connexion();
+            // un autre état que celui que login a gardé : le jeton n'est pas pris
+            nav.NavigateTo(retour.Replace("state=" + etat, "state=12345"));
+            Render<raltebex.Client.Pages.Index>();
+            var cut = Render<Jeton>();
+            Assert.EndsWith(Jeton.maroute, nav.Uri);
+            Assert.Contains("12345", cut.Markup);
         }
 
         [Fact]
