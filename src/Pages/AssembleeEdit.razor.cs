@@ -232,6 +232,9 @@ namespace raltebex.Client.Pages
                 com.bd.assembleetablenextid++;
                 currentassemblee.id = i;
                 com.bd.assembleetable.Add(currentassemblee);
+                // ajoutée : un nouveau clic la modifie sur place
+                creation = false;
+                textebouton = "valider";
             }
             // Passing "retour" as history state lets the calling page tell a return from this
             // editor apart from a fresh visit.

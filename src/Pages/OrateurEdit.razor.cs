@@ -225,6 +225,9 @@ namespace raltebex.Client.Pages
                 com.bd.orateurtablenextid++;
                 currentorateur.id = id;
                 com.bd.orateurtable.Add(currentorateur);
+                // ajouté : un nouveau clic le modifie sur place
+                creation = false;
+                textebouton = "valider";
             }
             if (!String.IsNullOrEmpty(navigatedfrom) )
             {

@@ -59,6 +59,15 @@ namespace raltebex.Tests.Pages
             Assert.Equal(4, a.id);
             Assert.Equal(5, com.bd.assembleetablenextid);
             Assert.Equal(4, com.bd.idassembleelocale);
+
+            // sans état d'historique la page reste : un second clic ne l'ajoute pas une seconde fois
+            nav.NavigateTo(AssembleeEdit.maroute);
+            edition = Render<AssembleeEdit>();
+            edition.FindAll("input")[0].Change("Orange");
+            edition.FindAll("button").Last().Click();
+            edition.FindAll("button").Last().Click();
+            Assert.Equal(5, com.bd.assembleetable.Single(x => x.nom == "Orange").id);
+            Assert.Equal(6, com.bd.assembleetablenextid);
         }
     }
 }

@@ -25,6 +25,15 @@ namespace raltebex.Tests.Pages
             Assert.Equal(2, o.idassemblée);
             Assert.Equal("marc@example.org", o.email);
             Assert.EndsWith(Parorateur.maroute, nav.Uri);
+
+            // sans état d'historique la page reste : un second clic ne l'ajoute pas une seconde fois
+            nav.NavigateTo(OrateurEdit.maroute);
+            cut = Render<OrateurEdit>();
+            cut.Find("#prenomnom").Change("Léa Blanc");
+            cut.FindAll("button").Last().Click();
+            cut.FindAll("button").Last().Click();
+            Assert.Equal(5, com.bd.orateurtable.Single(x => x.prenomnom == "Léa Blanc").id);
+            Assert.Equal(6, com.bd.orateurtablenextid);
         }
 
         [Fact]
