@@ -63,10 +63,10 @@ namespace raltebex.Client.Pages
             set
             {
                 _discourscomplst = value;
-                if ( _discourscomplst != null)
+                // The setter runs again on every parent render, so the Contains check keeps this
+                // component from being added to the shared list more than once.
+                if ( _discourscomplst != null && !_discourscomplst.Contains(this))
                 {
-                    // No duplicate check, so each time the parent sets this parameter again the
-                    // component is appended once more.
                     _discourscomplst.Add(this);
                 }
             }
@@ -109,10 +109,10 @@ namespace raltebex.Client.Pages
             set
             {
                 _delst = value;
-                if (_delst != null)
+                // Adds the current de once; it relies on de having been set before delst, and
+                // nothing is added while de is still null.
+                if (_delst != null && de != null && !_delst.Contains(de))
                 {
-                    // Adds the current de, so it relies on de having been set before delst; it is
-                    // also appended on every parameter set.
                     _delst.Add(de);
                 }
             }
