@@ -85,7 +85,7 @@ namespace raltebex.Client.Pages
                                 {
                                     byte[] result;
 
-                                    var myStream = await Utils.graphclient.Drive.Items[tete.mydriveitem.Id].Content.Request().GetAsync();
+                                    using var myStream = await Utils.graphclient.Drive.Items[tete.mydriveitem.Id].Content.Request().GetAsync();
 
                                     using (var ms = new MemoryStream())
                                     {

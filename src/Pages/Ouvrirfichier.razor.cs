@@ -61,7 +61,7 @@ namespace raltebex.Client.Pages
                 {
                     using (Stream stream = await reponse.Content.ReadAsStreamAsync())
                     {
-                        stream.CopyTo(ms);
+                        await stream.CopyToAsync(ms);
                     }
                     litbase(ms.ToArray());
                     lu = true;

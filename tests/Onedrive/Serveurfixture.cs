@@ -27,7 +27,8 @@ namespace raltebex.Tests.Onedrive
 
     /// <summary>
     /// Envoie les hôtes de Microsoft au remplaçant, comme --host-resolver-rules dans Chromium,
-    /// et accepte son certificat auto-signé comme --ignore-certificate-errors.
+    /// et accepte son certificat auto-signé comme --ignore-certificate-errors. Comme dans le
+    /// navigateur, le corps d'une réponse ne se lit qu'en asynchrone.
     /// </summary>
     public class Aiguillage : DelegatingHandler
     {
@@ -49,7 +50,38 @@ namespace raltebex.Tests.Onedrive
             {
                 request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = "https", Host = serveur.Host, Port = serveur.Port }.Uri;
             }
-            return base.SendAsync(request, cancellationToken);
+            return lectureasync(base.SendAsync(request, cancellationToken), cancellationToken);
         }
+
+        private static async Task<HttpResponseMessage> lectureasync(Task<HttpResponseMessage> envoi, CancellationToken cancellationToken)
+        {
+            HttpResponseMessage reponse = await envoi;
+            HttpContent contenu = reponse.Content;
+            reponse.Content = new StreamContent(new Fluxasync(await contenu.ReadAsStreamAsync(cancellationToken)));
+            foreach (var entete in contenu.Headers) reponse.Content.Headers.TryAddWithoutValidation(entete.Key, entete.Value);
+            return reponse;
+        }
+    }
+
+    // le flux d'une réponse dans le navigateur : la lecture synchrone n'y est pas permise
+    public class Fluxasync : Stream
+    {
+        private readonly Stream source;
+
+        public Fluxasync(Stream source) { this.source = source; }
+
+        public override bool CanRead => true;
+        public override bool CanSeek => false;
+        public override bool CanWrite => false;
+        public override long Length => throw new NotSupportedException();
+        public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        public override void Flush() { }
+        public override int Read(byte[] buffer, int offset, int count) => throw new PlatformNotSupportedException("lecture synchrone");
+        public override Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken) => source.ReadAsync(buffer, offset, count, cancellationToken);
+        public override ValueTask<int> ReadAsync(Memory<byte> buffer, CancellationToken cancellationToken = default) => source.ReadAsync(buffer, cancellationToken);
+        public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+        public override void SetLength(long value) => throw new NotSupportedException();
+        public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+        protected override void Dispose(bool disposing) { if (disposing) source.Dispose(); base.Dispose(disposing); }
     }
 }
