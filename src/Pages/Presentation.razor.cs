@@ -281,6 +281,8 @@ public class Presentation : ComponentBase
     }
     void ajouter()
     {
+        // sans orateur choisi rien n'est ajouté et aucun id n'est pris
+        if (com.orateurselection == null) return;
         int prochainid = com.bd.presentationstablenextid;
         presentation toto = new presentation();
  
@@ -292,7 +294,6 @@ public class Presentation : ComponentBase
         // looks up talk -1.
         if ( com.discoursselection == null ) { toto.iddiscours = -1; }
         else { toto.iddiscours = com.discoursselection.id;}
-        // A speaker must already be selected before adding, or this line throws.
         toto.idorateur = com.orateurselection.id;
         toto.ansidate = quelledate;
         // The stored date always comes from the picker, as eight digits: year, month, day. This is

@@ -10,6 +10,12 @@ namespace raltebex.Tests.Pages
         [Fact]
         public void ajouter_puis_modifier()
         {
+            // sans orateur choisi, ajouter ne fait rien
+            var vide = Render<Presentation>();
+            vide.FindAll("button").First(b => b.TextContent.Contains("ajouter")).Click();
+            Assert.Equal(4, com.bd!.presentationstable.Count);
+            Assert.Equal(5, com.bd.presentationstablenextid);
+
             com.orateurselection = com.bd!.getorateurfromid(2);
             com.discoursselection = com.bd.getdiscoursfromid(2);
             var ajout = Render<Presentation>();
