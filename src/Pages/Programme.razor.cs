@@ -930,7 +930,7 @@ namespace raltebex.Client.Pages
             {
                 formdata.modeprogramme = true;
                 formdata.limitevue = false;
-                formdata.datedebut = DateTime.Now;
+                formdata.datedebut = DateTime.Today;
             }
 
 

@@ -38,6 +38,16 @@ namespace raltebex.Tests.Pages
         }
 
         [Fact]
+        public void par_defaut_le_programme_part_d_aujourd_hui_discours_du_jour_compris()
+        {
+            presentation dujour = new presentation { id = 5, iddiscours = 2, idorateur = 1, ansidate = DateTime.Today.ToString("yyyyMMdd") };
+            com.bd!.presentationstable.Add(dujour);
+            var cut = Render<Programme>();
+            Assert.Contains(dujour.datefrench(), cut.Markup);
+            Assert.DoesNotContain("2 avril 2023", cut.Markup);
+        }
+
+        [Fact]
         public void modifier_une_date_a_pourvoir_la_reserve()
         {
             var cut = Render<Programme>();
