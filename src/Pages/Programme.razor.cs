@@ -16,7 +16,7 @@ namespace raltebex.Client.Pages
     /// stay constant per call site so the diff can match elements between renders.
     /// </summary>
     [Route("programme")]
-    public class Programme : ComponentBase
+    public class Programme : ComponentBase, IDisposable
     {
         /// <summary>
         /// Stored in com.pageretour so the edit page can navigate back here.
@@ -753,8 +753,9 @@ namespace raltebex.Client.Pages
                     olddt = newdt;
 
 
-                    // Cas ou il existe un creneau exceptionnel
-                    if (presentationelargielist.Find(x =>x.presentationassociee.ansitodatetime().lundidelasemaine() == olddt & x.presentationassociee.ansitodatetime().DayOfWeek == jr)==null)
+                    // Cas ou il existe un creneau exceptionnel, une seule date à pourvoir par semaine
+                    if (presentationelargielist.Find(x =>x.presentationassociee.ansitodatetime().lundidelasemaine() == olddt & x.presentationassociee.ansitodatetime().DayOfWeek == jr)==null
+                        && manquants.Find(x => x.presentationassociee.ansitodatetime().lundidelasemaine() == olddt) == null)
                     {
                         // Pas de créneau cette semaine le jour habituel
                        
@@ -946,6 +947,12 @@ namespace raltebex.Client.Pages
         public void reprepare()
         {
             preparation();
+        }
+
+        // le filtre est repris au retour de l'édition : la page quittée s'en désabonne
+        public void Dispose()
+        {
+            formdata.onchange -= reprepare;
         }
 
         /// <summary>
