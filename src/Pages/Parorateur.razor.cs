@@ -1113,6 +1113,9 @@ namespace raltebex.Client.Pages
             }
         }
 
+        // the speaker theme read once for the current speaker's first row
+        private string themeorateurligne = "";
+
         private string themediscours
         {
             get
@@ -1463,7 +1466,7 @@ namespace raltebex.Client.Pages
             builder.AddAttribute(10, "class", "table table-bordered table-dark");
             builder.AddAttribute(11, "title", "Tri et filtres");
             // Static header markup for the table.
-            builder.AddMarkupContent(12, "<tr><th aria-style=\"text-align:center\" colspan=\"1\"> Tri</th>\r\n                    <th style=\"text-align:center\" colspan=\"4\"> Filtre sur</th>matc\r\n                </tr>\r\n\r\n                ");
+            builder.AddMarkupContent(12, "<tr><th aria-style=\"text-align:center\" colspan=\"1\"> Tri</th>\r\n                    <th style=\"text-align:center\" colspan=\"4\"> Filtre sur</th>\r\n                </tr>\r\n\r\n                ");
             builder.AddMarkupContent(13, "<tr><th>\r\n                        Mode de tri\r\n                    </th>\r\n                    <th>\r\n                        nom orateur\r\n                    </th>\r\n                    <th>\r\n                        provenance information\r\n                    </th>\r\n                    <th>\r\n                        assemblée\r\n                    </th>\r\n                    <th>\r\n                        contact en cours\r\n                    </th></tr>\r\n                ");
             builder.OpenElement(14, "tr");
             affichertri(builder);
@@ -1932,6 +1935,8 @@ namespace raltebex.Client.Pages
             // The speaker's first row.
             if (nouveau)
                 {
+                // One read per speaker, shared by his last-talk and name cells.
+                themeorateurligne = themeorateur;
                 // Speaker cells.
                 foreach (tdtype t in colonnes)
                     {
@@ -2057,7 +2062,7 @@ namespace raltebex.Client.Pages
             {
             builder.OpenElement(187, "td");
             // Speaker theme.
-            builder.AddAttribute(188, "class", themeorateur);
+            builder.AddAttribute(188, "class", themeorateurligne);
             // The rowspan from tc.Rowspan must equal the number of rows this speaker gets, or the
             // columns shift.
             builder.AddAttribute(189, "rowspan", tc.Rowspan(currentorateurelargi));
@@ -2102,7 +2107,7 @@ namespace raltebex.Client.Pages
             {
             builder.OpenElement(201, "td");
             // Speaker theme.
-            builder.AddAttribute(202, "class", themeorateur);
+            builder.AddAttribute(202, "class", themeorateurligne);
             builder.AddAttribute(203, "rowspan", tc.Rowspan(currentorateurelargi));
             // Shows the speaker with his congregation and details.
             builder.OpenComponent<OrateurDisplay>(204);
@@ -2256,9 +2261,9 @@ namespace raltebex.Client.Pages
                 }
             else
                 {
-                // A row without a talk gets two filler cells.
+                // A row without a talk gets three filler cells, one per talk cell.
                 builder.AddMarkupContent(283, "<td>***</td>\r\n                                            ");
-                builder.AddMarkupContent(284, "<td>***</td>");
+                builder.AddMarkupContent(284, "<td>***</td><td>***</td>");
                 }
             }
 
@@ -2367,8 +2372,8 @@ namespace raltebex.Client.Pages
                 }
             else
                 {
-                // A row without a talk gets five filler cells.
-                builder.AddMarkupContent(335, "<td>..........</td>\r\n                                            <td></td>\r\n                                            <td></td>\r\n                                            <td></td>\r\n                                            <td></td>");
+                // A row without a talk gets six filler cells, one per talk column.
+                builder.AddMarkupContent(335, "<td>..........</td>\r\n                                            <td></td>\r\n                                            <td></td>\r\n                                            <td></td>\r\n                                            <td></td>\r\n                                            <td></td>");
                 }
             }
 
