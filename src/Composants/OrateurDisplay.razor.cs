@@ -157,8 +157,8 @@ namespace raltebex.Client.Composants
                             builder.OpenElement(55, "td");
                             builder.AddAttribute(56, "class", "border-0 text-right ");
                             builder.OpenElement(57, "a");
-                            // The body is prefilled with the speaker's full name.
-                            builder.AddAttribute(58, "href", "mailto:" + e.valeur + " ?subject=Discours à Valbrune&body=" + _orateur.prenomnom);
+                            // The body is prefilled with the speaker's full name; subject and body are URL-encoded.
+                            builder.AddAttribute(58, "href", "mailto:" + e.valeur + "?subject=" + Uri.EscapeDataString("Discours à Valbrune") + "&body=" + Uri.EscapeDataString(_orateur.prenomnom));
                             builder.AddContent(59, "  envoyer un e-mail ");
                             builder.CloseElement();
                             builder.CloseElement();
@@ -246,10 +246,10 @@ namespace raltebex.Client.Composants
         /// <summary>
         /// Hands the current speaker, which may be null, to the parent.
         /// </summary>
-        private void editorateur()
+        private async Task editorateur()
         {
             if (onorateuredit.HasDelegate){
-                onorateuredit.InvokeAsync(_orateur);
+                await onorateuredit.InvokeAsync(_orateur);
             }
         }
         private bool withoption( quoivoir qv)
