@@ -77,9 +77,9 @@ namespace raltebex.Client.Pages
          */
         bool hasselected
         {
-            // This getter also sets btntext as a side effect; it runs during rendering, so the
-            // label is reset to the copy text on every render while something is ticked, and to
-            // empty when nothing is.
+            // This getter also sets btntext as a side effect; it runs during rendering, so an
+            // empty label becomes the copy text while something is ticked, and the label is
+            // emptied when nothing is. A label set by taskcopier stays until it empties it.
             get
             {
                 // Throws if discourscomplst is null; the check in taskcopier does not protect
@@ -88,7 +88,7 @@ namespace raltebex.Client.Pages
                 {
                     if (d.selected)
                     {
-                        btntext = "Copier la sélection dans le presse papier";
+                        if (btntext == "") btntext = "Copier la sélection dans le presse papier";
                         return true;
                     }
                 }
@@ -222,7 +222,7 @@ namespace raltebex.Client.Pages
                 }
             }
 
-            // Any clipboard failure is swallowed, so the button text just keeps its last value.
+            // A clipboard failure is shown on the button.
             try
             {
 
@@ -241,8 +241,10 @@ namespace raltebex.Client.Pages
 
                 await Task.Delay(500);
 
+                // le libellé de copie revient au prochain rendu
+                btntext = "";
             }
-            catch (Exception) { }
+            catch (Exception) { btntext = "la copie dans le presse papier a échoué"; }
         }
 
         /// <summary>
