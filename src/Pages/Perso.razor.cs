@@ -133,8 +133,8 @@ namespace raltebex.Client.Pages
         /// </summary>
         void construireligne(RenderTreeBuilder b, entreemenu x)
         {
-            // This gives a text value, not a number. Two infos produce the attribute value "2+1".
-            string rowspan = x.infos.Count.ToString() + "+1";
+            // The entry row plus one row per info: two infos give a rowspan of 3.
+            string rowspan = (x.infos.Count + 1).ToString();
             b.OpenElement(6, "tr");
             b.OpenElement(7, "td");
             b.AddAttribute(8, "rowspan", rowspan);
