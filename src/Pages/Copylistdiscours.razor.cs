@@ -236,6 +236,7 @@ namespace raltebex.Client.Pages
                 /* modifier le texte du bouton pour indiquer que l'on a copié dans le presse papier */
 
                 btntext = "Sélection copiée dans le presse papier";
+                StateHasChanged();
 
                 /* pause d'une demi-seconde pour phase sortie texte */
 
