@@ -44,18 +44,13 @@ namespace raltebex.Tests.Onedrive
             this.serveur = serveur;
         }
 
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             if (hotes.Contains(request.RequestUri!.Host))
             {
                 request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = "https", Host = serveur.Host, Port = serveur.Port }.Uri;
             }
-            return lectureasync(base.SendAsync(request, cancellationToken), cancellationToken);
-        }
-
-        private static async Task<HttpResponseMessage> lectureasync(Task<HttpResponseMessage> envoi, CancellationToken cancellationToken)
-        {
-            HttpResponseMessage reponse = await envoi;
+            HttpResponseMessage reponse = await base.SendAsync(request, cancellationToken);
             HttpContent contenu = reponse.Content;
             reponse.Content = new StreamContent(new Fluxasync(await contenu.ReadAsStreamAsync(cancellationToken)));
             foreach (var entete in contenu.Headers) reponse.Content.Headers.TryAddWithoutValidation(entete.Key, entete.Value);
