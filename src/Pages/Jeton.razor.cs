@@ -29,7 +29,7 @@ namespace raltebex.Client.Pages
         int etape;
         string graphclient;
         private Dictionary<string, string> paramdictionnary = new Dictionary<string, string>();
-        onedrivecontent onedrivefilelistzoom = new onedrivecontent();
+        onedrivecontent onedriveapproot = new onedrivecontent();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -71,7 +71,7 @@ namespace raltebex.Client.Pages
             builder.AddMarkupContent(22, "\r\n\r\n\r\n");
 
             builder.OpenElement(23, "table");
-            foreach (var element in onedrivefilelistzoom.onedrivefiles)
+            foreach (var element in onedriveapproot.onedrivefiles)
             {
                 builder.OpenElement(24, "tr");
                 builder.OpenElement(25, "td");

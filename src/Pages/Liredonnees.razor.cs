@@ -36,8 +36,8 @@ namespace raltebex.Client.Pages
 
         private void litbase(byte[] bb)
         {
-            Utf8JsonReader ut8 = new Utf8JsonReader(bb);
-            com.bd = (basedp)JsonSerializer.Deserialize(ref ut8, typeof(basedp));
+            Utf8JsonReader reader = new Utf8JsonReader(bb);
+            com.bd = (basedp)JsonSerializer.Deserialize(ref reader, typeof(basedp));
             if (com.bd.transactiontable == null)
             {
                 com.bd.transactiontable = new List<transaction>();
@@ -64,28 +64,28 @@ namespace raltebex.Client.Pages
             {
                 onedriveapproot = new onedrivecontent();
                 await Utils.onedriveparse(onedriveapproot);
-                onedriveitem tt = null;
-                tt = onedriveapproot.findfolder("dp");
+                onedriveitem dossierdp = null;
+                dossierdp = onedriveapproot.findfolder("dp");
 
-                if (tt != null)
+                if (dossierdp != null)
                 {
                     onedrivedossierdp = new onedrivecontent();
-                    await Utils.onedriveparse(onedrivedossierdp, tt.mydriveitem.Id);
+                    await Utils.onedriveparse(onedrivedossierdp, dossierdp.mydriveitem.Id);
 
-                    onedriveitem tb = onedrivedossierdp.findfolder(dossierstravail.nomdudossier(dossierstravail.typedossier.@base));
-                    if (tb != null)
+                    onedriveitem dossierbase = onedrivedossierdp.findfolder(dossierstravail.nomdudossier(dossierstravail.typedossier.@base));
+                    if (dossierbase != null)
                     {
                         onedrivedossierbase =new onedrivecontent();
-                        await Utils.onedriveparse(onedrivedossierbase,tb.mydriveitem.Id);
-                        foreach (var tete in onedrivedossierbase.onedrivefiles)
+                        await Utils.onedriveparse(onedrivedossierbase,dossierbase.mydriveitem.Id);
+                        foreach (var fichier in onedrivedossierbase.onedrivefiles)
                         {
-                            if (tete != null)
+                            if (fichier != null)
                             {
-                                if (tete.mydriveitem.Name.StartsWith("base.txt"))
+                                if (fichier.mydriveitem.Name.StartsWith("base.txt"))
                                 {
                                     byte[] result;
 
-                                    using var myStream = await Utils.graphclient.Drive.Items[tete.mydriveitem.Id].Content.Request().GetAsync();
+                                    using var myStream = await Utils.graphclient.Drive.Items[fichier.mydriveitem.Id].Content.Request().GetAsync();
 
                                     using (var ms = new MemoryStream())
                                     {

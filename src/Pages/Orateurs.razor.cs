@@ -13,7 +13,7 @@ namespace raltebex.Client.Pages
     [Route("/orateurs")]
     public class Orateurs : ComponentBase
     {
-        onedrivecontent onedrivefilelistzoom;
+        onedrivecontent onedriveapproot;
         onedrivecontent onedrivedossierdp;
         onedrivecontent onedrivedossierorateurs;
         List<orateur> orateurs;
@@ -33,7 +33,7 @@ namespace raltebex.Client.Pages
             builder.AddMarkupContent(5, "\r\n");
 
             builder.OpenRegion(6);
-            afficherdossier(builder, "racine", onedrivefilelistzoom);
+            afficherdossier(builder, "racine", onedriveapproot);
             builder.CloseRegion();
 
             builder.OpenRegion(7);
@@ -136,28 +136,28 @@ namespace raltebex.Client.Pages
 
             // Each field is assigned just before its await. The page can render between awaits, so
             // sections fill in one at a time as each listing completes.
-            onedrivefilelistzoom = new onedrivecontent();
-            await (Utils.onedriveparse(onedrivefilelistzoom, null)); //récupération de la liste des dossiers/ fichiers de la racine onedrive
+            onedriveapproot = new onedrivecontent();
+            await (Utils.onedriveparse(onedriveapproot, null)); //récupération de la liste des dossiers/ fichiers de la racine onedrive
 
 
-            onedriveitem onedriveitem = null;
+            onedriveitem dossierdp = null;
             // If "dp" is missing at the root, the dp and speakers sections stay null and keep
             // showing the loading text for good.
-            onedriveitem = onedrivefilelistzoom.findfolder("dp"); //recherche de dossier dans la racine
-            if (onedriveitem != null)
+            dossierdp = onedriveapproot.findfolder("dp"); //recherche de dossier dans la racine
+            if (dossierdp != null)
             {
                 onedrivedossierdp = new onedrivecontent();
-                await (Utils.onedriveparse(onedrivedossierdp, onedriveitem.mydriveitem.Id)); // recherche fichiers et dossiers dans le dossier onedrive DP
+                await (Utils.onedriveparse(onedrivedossierdp, dossierdp.mydriveitem.Id)); // recherche fichiers et dossiers dans le dossier onedrive DP
 
-                var onedriveitem1 = onedrivedossierdp.findfolder("orateurs");
-                if (onedriveitem1 != null)
+                var dossierorateurs = onedrivedossierdp.findfolder("orateurs");
+                if (dossierorateurs != null)
                 {
                     // The list is created only once the speakers folder is found. The speaker
                     // table needs both it and onedrivedossierorateurs to be non-null, so without
                     // the folder no table is drawn.
                     orateurs = new List<orateur>();
                     onedrivedossierorateurs = new onedrivecontent();
-                    await (Utils.onedriveparse(onedrivedossierorateurs, onedriveitem1.mydriveitem.Id)); // fichiers et dossiers dans le dossier onedrive orateurs
+                    await (Utils.onedriveparse(onedrivedossierorateurs, dossierorateurs.mydriveitem.Id)); // fichiers et dossiers dans le dossier onedrive orateurs
 
                     // The text is reused across iterations and is overwritten for every matching
                     // file.
