@@ -38,7 +38,7 @@ namespace raltebex.Shared
         public bool exceptionjour { get; set; }
         // 1 date à pourvoir, 2 changement de jour
         public int tag { get; set; }
-        public int tag2 { get; set; }
+        public int jour { get; set; }
         public presentation? autrepresentationdsweekend { get; set; }
 
         // trie sur ansidate, croissant ou décroissant

@@ -293,9 +293,9 @@ namespace raltebex.Client.Pages
             }
             if (afficherletitrecheck)
             {
-                // preparation2 rebuilds lst on every render and returns an empty string; it is
+                // preparation rebuilds lst on every render and returns an empty string; it is
                 // called here only for that rebuild.
-                builder.AddContent(78, preparation2());
+                builder.AddContent(78, preparation());
                 orateur precedent = null;
                 builder.OpenElement(79, "table");
                 builder.AddAttribute(80, "class", "table-bordered");
@@ -468,7 +468,7 @@ namespace raltebex.Client.Pages
 
         tablecontentlist lst;
         List<entree> tableroot;
-        private string preparation2()
+        private string preparation()
         {
             lst = new tablecontentlist();
             tableroot = new List<entree>();

@@ -50,11 +50,11 @@ namespace raltebex.Client.Pages
             // The shared link stored in the parameters is turned into a direct-download URL; the
             // whole file is read into memory before parsing, and a non-success status throws
             // before lu is set, so the page stays on "ouverture en cours".
-            string urll = downloadlink(Parametresdata.data.fichierref);
-            Uri url1;
-            Uri.TryCreate(urll, UriKind.Absolute, out url1);
+            string adresse = downloadlink(Parametresdata.data.fichierref);
+            Uri uri;
+            Uri.TryCreate(adresse, UriKind.Absolute, out uri);
 
-            using (HttpResponseMessage reponse = await httpclient.GetAsync(url1, HttpCompletionOption.ResponseHeadersRead))
+            using (HttpResponseMessage reponse = await httpclient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
             {
                 reponse.EnsureSuccessStatusCode();
                 using (MemoryStream ms = new MemoryStream())

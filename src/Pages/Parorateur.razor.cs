@@ -86,7 +86,7 @@ namespace raltebex.Client.Pages
             /// <summary>
             /// Marks a presentation made by the row's speaker, and is empty otherwise.
             /// </summary>
-            yyy,                            // si présentées par l'orateur, sinon rien
+            presenteeparorateur,            // si présentées par l'orateur, sinon rien
             presentationdate,
             presentationorateur,            // orateur qui a présenté le discours
             correction                      // corriger le presentateur
@@ -206,7 +206,7 @@ namespace raltebex.Client.Pages
 
 
         /// methode appelée quand change un checkbox
-        public void CheckboxClicked(dossierstravail.provenanceinfo aSelectedId, object aChecked)
+        public void CheckboxClicked(dossierstravail.provenanceinfo provenance, object aChecked)
         {
 
 
@@ -214,12 +214,12 @@ namespace raltebex.Client.Pages
             if ((bool)aChecked)
             {
                 // Adds the source.
-                if (!provenanceschoisies.Contains(aSelectedId)) provenanceschoisies.Add(aSelectedId);
+                if (!provenanceschoisies.Contains(provenance)) provenanceschoisies.Add(provenance);
             }
             else
             {
                 // Removes the source.
-                if (provenanceschoisies.Contains(aSelectedId)) provenanceschoisies.Remove(aSelectedId);
+                if (provenanceschoisies.Contains(provenance)) provenanceschoisies.Remove(provenance);
             }
 
             // Resets the state.
@@ -1979,7 +1979,7 @@ namespace raltebex.Client.Pages
                     {
                     switch (t)
                         {
-                        case tdtype.yyy:
+                        case tdtype.presenteeparorateur:
                             // The "*" marks a presentation made by the speaker of this row.
                             if (currentpresentation.idorateur == currentorateurelargi.orateur.id)
                                 builder.AddMarkupContent(337, "<td>*</td>");
@@ -2027,7 +2027,7 @@ namespace raltebex.Client.Pages
                     switch (t)
                         {
                         // Empty marker cell.
-                        case tdtype.yyy:
+                        case tdtype.presenteeparorateur:
                             builder.AddMarkupContent(351, "<td></td>");
                             break;
                         // Placeholder dash.

@@ -144,7 +144,7 @@ namespace raltebex.Client.Pages
             b.AddAttribute(11, "rowspan", rowspan);
             b.OpenElement(12, "button");
             b.AddAttribute(13, "class", "btn btn-primary btn-block");
-            b.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => selecteddictionnary(x)));
+            b.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => selectionnerentreemenu(x)));
             b.AddContent(15, x.menutitre);
             b.CloseElement();
             b.CloseElement();
@@ -258,7 +258,7 @@ namespace raltebex.Client.Pages
             nouveau.montype = entreemenu.inttotypemenu( formdata.typedentree);
             nouveau.infos.Add("info1", "valeur1");
             nouveau.infos.Add("info2", "valeur2");
-            selecteddictionnary(nouveau);
+            selectionnerentreemenu(nouveau);
             StateHasChanged();
         }
 
@@ -266,7 +266,7 @@ namespace raltebex.Client.Pages
         /// Copies the entry's fields into formdata. Edits stay there until enregistrertitremenu
         /// writes them back.
         /// </summary>
-        public void selecteddictionnary(entreemenu d)
+        public void selectionnerentreemenu(entreemenu d)
         {
             formdata.selected = d;
             formdata.menutitle = d.menutitre;

@@ -284,23 +284,23 @@ public class Presentation : ComponentBase
         // sans orateur choisi rien n'est ajouté et aucun id n'est pris
         if (com.orateurselection == null) return;
         int prochainid = com.bd.presentationstablenextid;
-        presentation toto = new presentation();
+        presentation nouvelle = new presentation();
  
-        toto.id = prochainid;
+        nouvelle.id = prochainid;
         // The counter moves on only after its value is taken, so each added booking gets a
         // distinct id.
         com.bd.presentationstablenextid++;
         // A missing talk is stored as -1. OnInitializedAsync checks for this value so it never
         // looks up talk -1.
-        if ( com.discoursselection == null ) { toto.iddiscours = -1; }
-        else { toto.iddiscours = com.discoursselection.id;}
-        toto.idorateur = com.orateurselection.id;
-        toto.ansidate = quelledate;
+        if ( com.discoursselection == null ) { nouvelle.iddiscours = -1; }
+        else { nouvelle.iddiscours = com.discoursselection.id;}
+        nouvelle.idorateur = com.orateurselection.id;
+        nouvelle.ansidate = quelledate;
         // The stored date always comes from the picker, as eight digits: year, month, day. This is
         // the same format that modifier writes and that quelledate reads back.
-        toto.ansidate = formdata.dt.ToString("yyyyMMdd");
-        toto.etat = queletat;
-        com.bd.presentationstable.Add(toto);
+        nouvelle.ansidate = formdata.dt.ToString("yyyyMMdd");
+        nouvelle.etat = queletat;
+        com.bd.presentationstable.Add(nouvelle);
         navigationmanager.NavigateTo("parorateur");
 
     }

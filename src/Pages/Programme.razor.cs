@@ -71,7 +71,7 @@ namespace raltebex.Client.Pages
         private List<presentationelargie>? manquants;
 
         /// <summary>
-        /// One marker row per entry of changementdejourtable. tag2 holds the usual weekday in
+        /// One marker row per entry of changementdejourtable. jour holds the usual weekday in
         /// effect from that week.
         /// </summary>
         private List<presentationelargie>? changementsdejour;
@@ -639,7 +639,7 @@ namespace raltebex.Client.Pages
                 // the etat text.
                 var pchg = new presentationelargie(new presentation() { ansidate = ch.ansidate, iddiscours = -1, idorateur = -1, etat = "changement d'horaire" });
                 pchg.tag = 2;
-                pchg.tag2 = ch.jour;
+                pchg.jour = ch.jour;
                 changementsdejour.Add(pchg);
             }
 
@@ -654,7 +654,7 @@ namespace raltebex.Client.Pages
             if (changementsdejour.Count > 0)
             {
                 proch = changementsdejour[0].presentationassociee;
-                jours = changementsdejour[0].tag2;
+                jours = changementsdejour[0].jour;
                 jr = (DayOfWeek)jours;
             }
 
@@ -676,7 +676,7 @@ namespace raltebex.Client.Pages
                                 if (pc < changementsdejour.Count)
                                 {
                                     proch = changementsdejour[pc].presentationassociee;
-                                    jours = changementsdejour[pc].tag2;
+                                    jours = changementsdejour[pc].jour;
                                     jr = (DayOfWeek)jours;
                                     encore = (arevoir.presentationassociee.ansitodatetime().lundidelasemaine() < proch.ansitodatetime().lundidelasemaine());
                                 }
@@ -732,7 +732,7 @@ namespace raltebex.Client.Pages
                             // Starts on the Monday and moves forward to the weekday in force that
                             // week (the newest change on or before it), at most 6 days later.
                             var chg = changementsdejour.Find(x => x.presentationassociee.ansitodatetime().lundidelasemaine() <= dtx);
-                            DayOfWeek jx = chg != null ? (DayOfWeek)chg.tag2 : jr;
+                            DayOfWeek jx = chg != null ? (DayOfWeek)chg.jour : jr;
                             while (d.DayOfWeek != jx)
                             {
                                 d = d.AddDays(1);

@@ -35,11 +35,11 @@ namespace raltebex.Client.Services
         {
             get
             {
-                bool frst = true;
+                bool premier = true;
                 string res = _baseadresse;
                 foreach (KeyValuePair<string, string> par in _dict)
                 {
-                    if (frst) { res += "?"; frst = false; }
+                    if (premier) { res += "?"; premier = false; }
                     else { res += "&"; }
                     res += par.Key + "=" + HttpUtility.UrlEncode( par.Value);
                 }
