@@ -31,7 +31,7 @@ namespace raltebex.Client.Pages
         {
             builder.AddMarkupContent(0, "<h3>Edition assemblée</h3>te\r\n");
             builder.OpenComponent<EditForm>(1);
-            builder.AddAttribute(2, "Model", (object)formmodel);
+            builder.AddAttribute(2, "Model", formmodel);
             // EditForm hands its EditContext to the child content; it is ignored here and the form
             // is built straight from currentassemblee, while formmodel only satisfies EditForm's
             // need for a model.

@@ -183,7 +183,7 @@ namespace raltebex.Client.Pages
                                 // is skipped without stopping the loop. Such a file is not added
                                 // to the list and not cached, but its raw text still shows, since
                                 // odi.texte is set before this.
-                                orateur orateur = (orateur)JsonSerializer.Deserialize(texte, typeof(orateur));
+                                orateur orateur = JsonSerializer.Deserialize<orateur>(texte);
                                 orateurs.Add(orateur);
 
                                 // on sauve dans local storage

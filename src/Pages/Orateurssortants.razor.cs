@@ -146,7 +146,7 @@ namespace raltebex.Client.Pages
             builder.CloseElement();
             builder.AddMarkupContent(12, "\r\n");
             builder.OpenComponent<EditForm>(13);
-            builder.AddAttribute(14, "Model", (object)formdata);
+            builder.AddAttribute(14, "Model", formdata);
             builder.AddAttribute(15, "ChildContent", (RenderFragment<EditContext>)(context => contenuformulaire));
             builder.CloseComponent();
         }
@@ -159,7 +159,7 @@ namespace raltebex.Client.Pages
         {
             builder.OpenComponent<InputCheckbox>(seq);
             builder.AddAttribute(seq + 1, "id", id);
-            builder.AddAttribute(seq + 2, "Value", (object)valeur);
+            builder.AddAttribute(seq + 2, "Value", valeur);
             builder.AddAttribute(seq + 3, "ValueChanged", EventCallback.Factory.Create<bool>(this, changement));
             builder.AddAttribute(seq + 4, "ValueExpression", expression);
             builder.CloseComponent();
@@ -218,7 +218,7 @@ namespace raltebex.Client.Pages
                     }
                     builder.OpenElement(56, "tr");
                     builder.OpenElement(57, "td");
-                    builder.AddAttribute(58, "rowspan", (object)1);
+                    builder.AddAttribute(58, "rowspan", 1);
                     builder.OpenComponent<OrateurDisplay>(59);
                     builder.AddAttribute(60, "orateur", o);
                     builder.AddAttribute(61, "options", getoptions);
@@ -311,7 +311,7 @@ namespace raltebex.Client.Pages
                     {
                         precedent = courant;
                         builder.OpenElement(83, "td");
-                        builder.AddAttribute(84, "rowspan", (object)tc.Rowspan(courant));
+                        builder.AddAttribute(84, "rowspan", tc.Rowspan(courant));
                         if (courant != null)
                         {
                             builder.OpenComponent<OrateurDisplay>(85);
@@ -323,7 +323,7 @@ namespace raltebex.Client.Pages
                         if (!modeimpressioncheck)
                         {
                             builder.OpenElement(88, "td");
-                            builder.AddAttribute(89, "rowspan", (object)tc.Rowspan(courant));
+                            builder.AddAttribute(89, "rowspan", tc.Rowspan(courant));
                             builder.OpenElement(90, "button");
                             builder.AddAttribute(91, "class", "btn btn-primary");
                             builder.AddAttribute(92, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => acceslistediscoursorateur(courant)));
@@ -366,7 +366,7 @@ namespace raltebex.Client.Pages
                             builder.AddAttribute(95, "align", "right");
                             builder.OpenElement(96, "span");
                             builder.AddAttribute(97, "class", classe);
-                            builder.AddContent(98, (object)dl.discours.numero);
+                            builder.AddContent(98, dl.discours.numero);
                             builder.CloseElement();
                             builder.CloseElement();
                             builder.OpenElement(100, "td");

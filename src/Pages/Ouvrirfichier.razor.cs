@@ -89,7 +89,7 @@ namespace raltebex.Client.Pages
         private void litbase(byte[] bb)
         {
             var reader = new Utf8JsonReader(bb);
-            com.bd = (basedp)JsonSerializer.Deserialize(ref reader, typeof(basedp))!;
+            com.bd = JsonSerializer.Deserialize<basedp>(ref reader)!;
             if (com.bd.transactiontable == null)
             {
                 com.bd.transactiontable = new List<transaction>();

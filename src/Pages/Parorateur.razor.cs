@@ -912,12 +912,10 @@ namespace raltebex.Client.Pages
             provenanceschoisies = new List<dossierstravail.provenanceinfo>();
             // Every information source starts checked, so at first no speaker is dropped by
             // source.
-            foreach (int v in Enum.GetValues(typeof(dossierstravail.provenanceinfo)))
+            foreach (dossierstravail.provenanceinfo provenance in Enum.GetValues(typeof(dossierstravail.provenanceinfo)))
             {
-                // Turns each int into its enum value.
-                var provValue = (dossierstravail.provenanceinfo) Enum.Parse(typeof(dossierstravail.provenanceinfo), v.ToString());
-                provenances.Add(provValue);
-                provenanceschoisies.Add(provValue);
+                provenances.Add(provenance);
+                provenanceschoisies.Add(provenance);
             }
 
             // The local congregation is the starting filter.

@@ -26,7 +26,7 @@ public class Presentation : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<EditForm>(0);
-        builder.AddAttribute(1, "Model", (object)formdata);
+        builder.AddAttribute(1, "Model", formdata);
         // The form content ignores the EditContext argument. The edit form is bound to formdata,
         // so only the date picker goes through it.
         builder.AddAttribute(2, "ChildContent", (RenderFragment<EditContext>)(context => contenuformulaire));

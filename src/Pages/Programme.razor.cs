@@ -711,12 +711,11 @@ namespace raltebex.Client.Pages
                 {
 
                     DateTime newdt = arevoir.presentationassociee.ansitodatetime().lundidelasemaine();
-                    int r;
                     // olddt is the later Monday and newdt the earlier one, so the difference is
                     // positive. For example, Mondays of the 15th and the 1st give 14 days, which
                     // means one missing week, the Monday of the 8th.
                     TimeSpan isemaine = olddt - (newdt);
-                    if ((r=(int)(isemaine.Days)) > 7)
+                    if (isemaine.Days > 7)
                     {
                         // On en a manqué au moins une
 
