@@ -132,8 +132,7 @@ namespace raltebex.Client.Pages
                                 fs.Position = 0;
                                 // Only spaces are replaced. For example, numero "12" and nom "Le
                                 // Pont" give "12_Le_Pont.txt".
-                                string nomfich = ii.assemblee.nom; nomfich=nomfich.Replace(" ", "_"); 
-                                nomfich =  ii.assemblee.numero+"_" + nomfich+".txt";
+                                string nomfich = ii.assemblee.numero + "_" + ii.assemblee.nom.Replace(" ", "_") + ".txt";
                                 // Uploads to a path under the assembly folder, so a file of the
                                 // same name is overwritten.
                                 await raltebex.Client.onedrive.Utils.graphclient.Drive.Items[dossierassemblee.mydriveitem.Id].ItemWithPath(nomfich).Content.Request().PutAsync<DriveItem>(fs);

@@ -228,9 +228,7 @@ namespace raltebex.Client.Pages
                 // The id is taken from the counter and the counter advanced before the record is
                 // added, so two successive creations never share an id. Editing an existing record
                 // changes it in place and adds nothing.
-                int i = com.bd.assembleetablenextid;
-                com.bd.assembleetablenextid++;
-                currentassemblee.id = i;
+                currentassemblee.id = com.bd.assembleetablenextid++;
                 com.bd.assembleetable.Add(currentassemblee);
                 // ajoutée : un nouveau clic la modifie sur place
                 creation = false;

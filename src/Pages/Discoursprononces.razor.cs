@@ -356,9 +356,7 @@ namespace raltebex.Client.Pages
         {
             orateurdiscourslien l = new orateurdiscourslien(com.orateurselection.id,
                 d.id, provenanceinfo.administrateur);
-            // The next-id counter is advanced for each new link, but the value read here is not
-            // passed to the link.
-            int i = com.bd.orateurdiscourslientablenextid;
+            // The next-id counter is advanced for each new link; the link itself carries no id.
             com.bd.orateurdiscourslientablenextid++;
             com.bd.orateurdiscourslientable.Add(l);
             remplirtables();

@@ -149,9 +149,7 @@ namespace raltebex.Client.Pages
             if (etat == null || !paramdictionnary.ContainsKey("access_token") || paramdictionnary.GetValueOrDefault("state") != etat) return;
             await localstore.RemoveItemAsync(cleetat);
 
-            HttpRequestMessage graphAccessTokenAcquisitionRequest = null;
-
-            graphAccessTokenAcquisitionRequest =
+            HttpRequestMessage graphAccessTokenAcquisitionRequest =
                 new HttpRequestMessage(HttpMethod.Get, @"https://graph.microsoft.com/v1.0/drive/special/approot/children");
             etape++;
             graphAccessTokenAcquisitionRequest.Headers.Authorization =

@@ -64,8 +64,7 @@ namespace raltebex.Client.Pages
             {
                 onedriveapproot = new onedrivecontent();
                 await Utils.onedriveparse(onedriveapproot);
-                onedriveitem dossierdp = null;
-                dossierdp = onedriveapproot.findfolder("dp");
+                onedriveitem dossierdp = onedriveapproot.findfolder("dp");
 
                 if (dossierdp != null)
                 {

@@ -46,10 +46,8 @@ namespace raltebex.Client.Pages
                  .Add("nonce", Convert.ToHexString(RandomNumberGenerator.GetBytes(16)))
                  .Add("prompt", "login")
                  .Add("login_hint", Parametresdata.data.username);
-            var urie= uri.query;
-            com.oauthquery= urie;
-            var url1 = urie;
-            jsRuntime.InvokeAsync<object>("open", url1, "_self");
+            com.oauthquery = uri.query;
+            jsRuntime.InvokeAsync<object>("open", com.oauthquery, "_self");
         }
     }
 }

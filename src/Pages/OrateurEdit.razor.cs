@@ -195,8 +195,7 @@ namespace raltebex.Client.Pages
         string navigatedfrom { get; set; }
         protected override async Task OnInitializedAsync()
         {
-            var navigationstate=navigationmanager.HistoryEntryState;
-            navigatedfrom = navigationstate;
+            navigatedfrom = navigationmanager.HistoryEntryState;
             if (navigationmanager.HistoryEntryState == "retour")
             {
                 retour = true;
@@ -221,9 +220,7 @@ namespace raltebex.Client.Pages
             //si c'est une creation ici
             if (creation)
             {
-                int id = com.bd.orateurtablenextid;
-                com.bd.orateurtablenextid++;
-                currentorateur.id = id;
+                currentorateur.id = com.bd.orateurtablenextid++;
                 com.bd.orateurtable.Add(currentorateur);
                 // ajouté : un nouveau clic le modifie sur place
                 creation = false;

@@ -140,10 +140,9 @@ namespace raltebex.Client.Pages
             await (Utils.onedriveparse(onedriveapproot, null)); //récupération de la liste des dossiers/ fichiers de la racine onedrive
 
 
-            onedriveitem dossierdp = null;
             // If "dp" is missing at the root, the dp and speakers sections stay null and keep
             // showing the loading text for good.
-            dossierdp = onedriveapproot.findfolder("dp"); //recherche de dossier dans la racine
+            onedriveitem dossierdp = onedriveapproot.findfolder("dp"); //recherche de dossier dans la racine
             if (dossierdp != null)
             {
                 onedrivedossierdp = new onedrivecontent();

@@ -396,7 +396,7 @@ namespace raltebex.Client.Pages
         private async void testimprime()
         {
 
-            var r=JSRuntime.InvokeAsync<object>("print");
+            JSRuntime.InvokeAsync<object>("print");
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace raltebex.Client.Pages
             // whole file is read into memory before parsing, and a non-success status throws
             // before lu is set, so the page stays on "ouverture en cours".
             string adresse = downloadlink(Parametresdata.data.fichierref);
-            Uri uri;
-            Uri.TryCreate(adresse, UriKind.Absolute, out uri);
+            Uri.TryCreate(adresse, UriKind.Absolute, out Uri uri);
 
             using (HttpResponseMessage reponse = await httpclient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
             {

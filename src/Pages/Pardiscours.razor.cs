@@ -267,8 +267,7 @@ namespace raltebex.Client.Pages
                     continue;
                 }
                 entreetable et = new entreetable(null, d.GetType());
-                List<orateur> listeorateurs;
-                listeorateurs = com.bd.getlisteorateurs(d);
+                List<orateur> listeorateurs = com.bd.getlisteorateurs(d);
                 List<orateurelargi> ocomplet = new List<orateurelargi>();
                 foreach (orateur o in listeorateurs)
                 {

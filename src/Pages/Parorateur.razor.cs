@@ -644,8 +644,7 @@ namespace raltebex.Client.Pages
                 // than nbdejours. With the default 730, a speaker at exactly 730 days is skipped
                 // and one at 731 is taken. First throws when nothing matches, and the empty catch
                 // turns that into "no match".
-                var oeentrouvet = listedesorateurselargie.First(o => (o.absolutedeltadays > formdata.nbdejours));
-                oetrouve = oeentrouvet;
+                oetrouve = listedesorateurselargie.First(o => (o.absolutedeltadays > formdata.nbdejours));
                 }
             catch (Exception)
                 {

@@ -333,8 +333,7 @@ public class Presentation : ComponentBase
     /// </summary>
     void CheckboxClicked(presentation p, int lequel, object aChecked)
     {
-        bool check = false;
-        if ((bool)aChecked) { check = true;}
+        bool check = (bool)aChecked;
         switch (lequel)
         {
             case 0:
