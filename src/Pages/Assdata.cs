@@ -135,7 +135,7 @@ namespace raltebex.Client.Pages
                                 string nomfich = ii.assemblee.numero + "_" + ii.assemblee.nom.Replace(" ", "_") + ".txt";
                                 // Uploads to a path under the assembly folder, so a file of the
                                 // same name is overwritten.
-                                await raltebex.Client.onedrive.Utils.graphclient.Drive.Items[dossierassemblee.mydriveitem.Id].ItemWithPath(nomfich).Content.Request().PutAsync<DriveItem>(fs);
+                                await onedrive.Utils.graphclient.Drive.Items[dossierassemblee.mydriveitem.Id].ItemWithPath(nomfich).Content.Request().PutAsync<DriveItem>(fs);
                             }
                         }
                     }

@@ -159,7 +159,7 @@ namespace raltebex.Client.Pages
         /// </summary>
         private void setasslocale()
         {
-            com.bd.idassembleelocale = raltebex.Shared.assemblee.idlocale;
+            com.bd.idassembleelocale = assemblee.idlocale;
         }
 
         assemblee currentassemblee;
@@ -186,8 +186,8 @@ namespace raltebex.Client.Pages
             // The shared static idlocale is loaded from the database before editing, and
             // onsetlocale is pointed at this page so that a change of the local congregation is
             // written back through setasslocale.
-            raltebex.Shared.assemblee.idlocale = com.bd.idassembleelocale;
-            raltebex.Shared.assemblee.onsetlocale = setasslocale;
+            assemblee.idlocale = com.bd.idassembleelocale;
+            assemblee.onsetlocale = setasslocale;
             // A coordinator is kept only if the speaker exists and belongs to this congregation;
             // otherwise the id becomes -1 so the select shows the "non défini" option instead of a
             // value with no matching option.

@@ -446,13 +446,13 @@ namespace raltebex.Client.Pages
         /// Chunks a list into groups of at most ten in the given order; an empty list yields no
         /// groups.
         /// </summary>
-        private List<List<raltebex.Shared.discours>>? groupepar10(List<raltebex.Shared.discours> lst)
+        private List<List<discours>>? groupepar10(List<discours> lst)
         {
-            List<List<raltebex.Shared.discours>>? discourspardizaine = new List<List<raltebex.Shared.discours>>();
+            List<List<discours>>? discourspardizaine = new List<List<discours>>();
 
             int i = 0;
-            List<raltebex.Shared.discours>? dca = null;
-            foreach (raltebex.Shared.discours d in lst)
+            List<discours>? dca = null;
+            foreach (discours d in lst)
             {
                 if (i == 0)
                 {

@@ -1,19 +1,20 @@
 using Blazored.LocalStorage;
+using Microsoft.AspNetCore.Components;
 using raltebex.Client.Services;
 using raltebex.Shared;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace raltebex.Client.Pages
 {
-    [Microsoft.AspNetCore.Components.Route("/")]
-    public class Index : Microsoft.AspNetCore.Components.ComponentBase
+    [Route("/")]
+    public class Index : ComponentBase
     {
-        [Microsoft.AspNetCore.Components.Inject]
+        [Inject]
         private Commun com { get; set; }
-        [Microsoft.AspNetCore.Components.Inject]
+        [Inject]
         ILocalStorageService localstore { get; set; }
-        [Microsoft.AspNetCore.Components.Inject]
-        Microsoft.AspNetCore.Components.NavigationManager navigationmanager { get; set; }
+        [Inject]
+        NavigationManager navigationmanager { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -156,7 +156,7 @@ namespace raltebex.Client.Pages
                     new AuthenticationHeaderValue("bearer", paramdictionnary["access_token"]);
             appelgraph = " debut appel graph:" + paramdictionnary["access_token"] + "**";
 
-            Utils.graphclient = new Microsoft.Graph.GraphServiceClient(httpclient);
+            Utils.graphclient = new GraphServiceClient(httpclient);
 
             Utils.graphclient.AuthenticationProvider = new DelegateAuthenticationProvider(
                     (requestMessage) =>

@@ -313,7 +313,7 @@ namespace raltebex.Client.Pages
         /// <summary>
         /// The current rows.
         /// </summary>
-        private raltebex.Client.html.tablecontentlist lst;
+        private html.tablecontentlist lst;
 
 
 
@@ -336,7 +336,7 @@ namespace raltebex.Client.Pages
             foreach (orateur o in com.bd.orateurtable)
             {
                 // Extended speaker.
-                var oe = new raltebex.Shared.orateurelargi(o);
+                var oe = new orateurelargi(o);
 
                 // Tree root.
                 var root = new html.entreetable(null, oe.GetType());
@@ -737,7 +737,7 @@ namespace raltebex.Client.Pages
 
 
                     // Unfiltered.
-                    listedesorateurselargie.Add(new raltebex.Shared.orateurelargi(o));
+                    listedesorateurselargie.Add(new orateurelargi(o));
                     }
                 }
 

@@ -386,7 +386,7 @@ public class Presentation : ComponentBase
     [Inject]
     private NavigationManager navigationmanager { get; set; }
     [Inject]
-    private raltebex.Client.Services.Commun com { get; set; }
+    private Commun com { get; set; }
 
     modele formdata = new();
 

@@ -30,7 +30,7 @@ namespace raltebex.Client.Pages
         private NavigationManager? navigationmanager { get; set; }
 
         [Inject]
-        private  Client.Services.Commun com{ get; set; }
+        private Commun com{ get; set; }
 
         /// <summary>
         /// When set, the page shows the delete confirmation instead of the table.
