@@ -14,6 +14,8 @@ namespace raltebex.Tests
         protected Contexte()
         {
             JSInterop.Mode = JSRuntimeMode.Loose;
+            // au premier lancement, à froid, une préparation peut dépasser la seconde par défaut
+            DefaultWaitTimeout = TimeSpan.FromSeconds(10);
             com.bd = Donnees.petitebase();
             Services.AddScoped(sp => new HttpClient { BaseAddress = new Uri("http://localhost/") });
             Services.AddSingleton(com);

@@ -88,6 +88,7 @@ namespace raltebex.Tests.Onedrive
         {
             await seconnecter();
             var garde = JSInterop.SetupVoid("localStorage.setItem", _ => true);
+            garde.SetVoidResult();
             var cut = Render<Orateurs>();
             cut.WaitForAssertion(() => Assert.Contains("Paul Martin", cut.Markup), TimeSpan.FromSeconds(10));
             Assert.Contains("dp", cut.Markup);

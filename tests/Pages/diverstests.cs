@@ -47,6 +47,7 @@ namespace raltebex.Tests.Pages
         public void perso_ajoute_une_entree_et_l_enregistre()
         {
             var stocke = JSInterop.SetupVoid("localStorage.setItem", _ => true);
+            stocke.SetVoidResult();
             com.extras = new extra();
             var cut = Render<Perso>();
             Assert.Equal("coucou", com.extras.donnees!.Single().menutitre);
