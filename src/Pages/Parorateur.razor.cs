@@ -1175,13 +1175,13 @@ namespace raltebex.Client.Pages
         static List<dossierstravail.provenanceinfo> saveprovenancelist;
         static private typeassemblee saverestrictionassemblee;
         static private bool savetouteschecked;
-        static private int savechoisassemblee;
+        static private int savechoixassemblee;
 
         private void ajouterdiscours(orateur o)
             {
             // The chosen speaker.
             com.orateurselection = o;
-            savefitrestris();
+            savefiltrestris();
             // HistoryEntryState carries the page route back to the editor.
             navigationmanager.NavigateTo("discours/prononces",new NavigationOptions() { HistoryEntryState = maroute });
             }
@@ -1229,7 +1229,7 @@ namespace raltebex.Client.Pages
         /// Stores the current sort and filters so readfiltretri can restore them on return. The
         /// source list is stored by reference, not copied.
         /// </summary>
-        private void savefitrestris()
+        private void savefiltrestris()
             {
             // Saves the sort.
             savetrichoisi = trichoisi;
@@ -1241,7 +1241,7 @@ namespace raltebex.Client.Pages
             // Saves the category.
             saverestrictionassemblee = restrictionassemblee;
             // Saves the choice.
-            savechoisassemblee = choixassemblee;
+            savechoixassemblee = choixassemblee;
 
             }
         
@@ -1265,7 +1265,7 @@ namespace raltebex.Client.Pages
             // This resets choixassemblee, and the line after restores it.
             setrestrictionassemblee(restrictionassemblee);
             // The saved choice is restored last.
-            choixassemblee = savechoisassemblee;
+            choixassemblee = savechoixassemblee;
           
             }
 
@@ -1274,7 +1274,7 @@ namespace raltebex.Client.Pages
             {
             // The chosen speaker.
             com.orateurselection = o;
-            savefitrestris();
+            savefiltrestris();
             // Passing a null speaker from the add button opens the editor for a new speaker.
             navigationmanager.NavigateTo("orateur/edition", new NavigationOptions() { HistoryEntryState = maroute });
             }
