@@ -261,8 +261,11 @@ namespace raltebex.Client.Pages
                 {
                     continue;
                 }
+                // This is true when anyone at all has given the talk. It decides how the speakers
+                // who have not given it are shown.
+                bool presentationquelquepart = (com.bd.getlistepresentations(d).Count != 0);
                 // "Donnés uniquement" : un discours jamais présenté n'est pas listé
-                if (donnesuniquement && com.bd.getlistepresentations(d).Count == 0)
+                if (donnesuniquement && !presentationquelquepart)
                 {
                     continue;
                 }
@@ -353,9 +356,6 @@ namespace raltebex.Client.Pages
                         }
                         break;
                 }
-                // This is true when anyone at all has given the talk. It decides how the speakers
-                // who have not given it are shown.
-                bool presentationquelquepart = (com.bd.getlistepresentations(d).Count != 0);
                 if (voir)
                 {
                     foreach (orateur o in listeorateurs)
