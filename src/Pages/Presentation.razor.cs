@@ -283,13 +283,10 @@ public class Presentation : ComponentBase
     {
         // sans orateur choisi rien n'est ajouté et aucun id n'est pris
         if (com.orateurselection == null) return;
-        int prochainid = com.bd.presentationstablenextid;
         presentation nouvelle = new presentation();
- 
-        nouvelle.id = prochainid;
         // The counter moves on only after its value is taken, so each added booking gets a
         // distinct id.
-        com.bd.presentationstablenextid++;
+        nouvelle.id = com.bd.presentationstablenextid++;
         // A missing talk is stored as -1. OnInitializedAsync checks for this value so it never
         // looks up talk -1.
         if ( com.discoursselection == null ) { nouvelle.iddiscours = -1; }
@@ -316,8 +313,7 @@ public class Presentation : ComponentBase
         // Une date à pourvoir n'est pas encore dans la table : elle y entre avec le prochain id.
         if (!com.bd.presentationstable.Contains(p))
         {
-            p.id = com.bd.presentationstablenextid;
-            com.bd.presentationstablenextid++;
+            p.id = com.bd.presentationstablenextid++;
             com.bd.presentationstable.Add(p);
         }
         // Returns to the calling page with the fragment "#p{idorateur}-{iddiscours}", then a
