@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using raltebex.Client.Pages;
 using raltebex.Shared;
@@ -117,7 +118,7 @@ namespace raltebex.Tests.Onedrive
         }
 
         [Fact]
-        public void ouvrir_le_fichier_du_lien_partage()
+        public async Task ouvrir_le_fichier_du_lien_partage()
         {
             // le lien est lu dans le stockage local par la page d'accueil
             JSInterop.Setup<string>("localStorage.getItem", "parametres")
@@ -127,7 +128,7 @@ namespace raltebex.Tests.Onedrive
             var cut = Render<Ouvrirfichier>();
             cut.WaitForAssertion(() => Assert.Contains("les données sont maintenant remplacées", cut.Markup), TimeSpan.FromSeconds(10));
             Assert.Equal(7, com.bd!.presentationstable.Count);
-            cut.Find("button").Click();
+            await cut.Find("button").ClickAsync(new MouseEventArgs());
             Assert.EndsWith("programme", nav.Uri);
         }
 

@@ -1,4 +1,6 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using raltebex.Client.Pages;
 using Xunit;
 
@@ -6,17 +8,18 @@ namespace raltebex.Tests.Pages
 {
     public class pardiscourstests : Contexte
     {
-        private void afficher(IRenderedComponent<Pardiscours> cut)
+        // les évènements sont attendus : après une préparation, le rendu peut être encore occupé
+        private async Task afficher(IRenderedComponent<Pardiscours> cut)
         {
-            cut.FindAll("button").First(b => b.TextContent.Contains("Afficher les resultats")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Afficher les resultats")).ClickAsync(new MouseEventArgs());
             cut.WaitForAssertion(() => Assert.Contains("Présenté par", cut.Markup));
         }
 
         [Fact]
-        public void filtre_sur_le_discours()
+        public async Task filtre_sur_le_discours()
         {
             var cut = Render<Pardiscours>();
-            afficher(cut);
+            await afficher(cut);
             var numero12 = cut.FindAll("td").First(td => td.TextContent == "12");
             // deux présentations : Paul puis Jean
             Assert.Equal("2", numero12.GetAttribute("rowspan"));
@@ -24,27 +27,27 @@ namespace raltebex.Tests.Pages
             Assert.Contains("Un monde nouveau", cut.Markup);
 
             // le discours 3 n'a jamais été présenté
-            cut.FindAll("input[type=checkbox]").First(i => i.Closest("tr")!.TextContent.Contains("Donnés uniquement")).Input(true);
-            afficher(cut);
+            await cut.FindAll("input[type=checkbox]").First(i => i.Closest("tr")!.TextContent.Contains("Donnés uniquement")).InputAsync(new ChangeEventArgs { Value = true });
+            await afficher(cut);
             Assert.DoesNotContain("Un monde nouveau", cut.Markup);
             Assert.Contains("La paix véritable", cut.Markup);
 
-            cut.FindAll("input").First(i => i.GetAttribute("type") == null).Input("famille");
-            afficher(cut);
+            await cut.FindAll("input").First(i => i.GetAttribute("type") == null).InputAsync(new ChangeEventArgs { Value = "famille" });
+            await afficher(cut);
             Assert.Contains("La famille unie", cut.Markup);
             Assert.DoesNotContain("La paix véritable", cut.Markup);
         }
 
         [Fact]
-        public void selection_par_derniere_date_vers_discours_selection()
+        public async Task selection_par_derniere_date_vers_discours_selection()
         {
             var cut = Render<Pardiscours>();
             cut.FindAll("input[name=fff]")[1].Change("1");
-            afficher(cut);
+            await afficher(cut);
             var selections = cut.FindComponents<Selectdiscours>();
-            selections[0].Find("input").Change(true);
-            selections[1].Find("input").Change(true);
-            cut.FindAll("button").First(b => b.TextContent.Contains("voir la sélection")).Click();
+            await selections[0].Find("input").ChangeAsync(new ChangeEventArgs { Value = true });
+            await selections[1].Find("input").ChangeAsync(new ChangeEventArgs { Value = true });
+            await cut.FindAll("button").First(b => b.TextContent.Contains("voir la sélection")).ClickAsync(new MouseEventArgs());
             Assert.EndsWith("discours/selection", nav.Uri);
 
             var selection = Render<Discoursselection>();
